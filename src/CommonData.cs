@@ -234,9 +234,42 @@ namespace DriveRecorderViewer
             return ret;
         }
 
+        /// <summary>
+        /// Reads the mark point file (recording name with .smk) into mMarkData: ten auto then ten
+        /// manual recorder second counters, 0 for an empty slot. A mark is enabled only where its
+        /// second is in this file. No file means no mark points.
+        /// </summary>
         public void MakerFileOpen()
         {
-
+            this.mMarkData.Clear();
+            string smkName = Path.ChangeExtension( this.mFileName, ".smk" );
+            if ( !File.Exists( smkName ) )
+            {
+                return;
+            }
+            byte[] header = new byte[512];
+            using ( FileStream fs = new FileStream( smkName, FileMode.Open, FileAccess.Read ) )
+            {
+                fs.Read( header, 0, header.Length );
+            }
+            DateTime time = new DateTime();
+            for ( int i = 0; i < 10; i++ )
+            {
+                this.mMarkData.autoTick[i] = BitConverter.ToUInt32( header, i * 4 );
+                this.mMarkData.manuTick[i] = BitConverter.ToUInt32( header, 40 + i * 4 );
+                if ( this.mMarkData.autoTick[i] != 0 )
+                {
+                    this.UtcTimeIntConvert( ref time, this.mMarkData.autoTick[i] );
+                    this.mMarkData.autoTimeStr[i] = time.ToString( "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture );
+                    this.mMarkData.autoTsEnable[i] = ( this.PlayTimeFindList( this.mMarkData.autoTick[i] ) != -1 );
+                }
+                if ( this.mMarkData.manuTick[i] != 0 )
+                {
+                    this.UtcTimeIntConvert( ref time, this.mMarkData.manuTick[i] );
+                    this.mMarkData.manuTimeStr[i] = time.ToString( "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture );
+                    this.mMarkData.manuTsEnable[i] = ( this.PlayTimeFindList( this.mMarkData.manuTick[i] ) != -1 );
+                }
+            }
         }
 
         /// <summary>

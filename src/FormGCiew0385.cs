@@ -29,7 +29,7 @@ namespace DriveRecorderViewer
 		
 		bool fModeG;		//標準／等時間
 		
-		private Image graphImage;
+		private Bitmap graphImage;
 		
 		//デバッグログ
 		private ClassDebugLog dlog;
