@@ -974,7 +974,7 @@ namespace DriveRecorderViewer
             uint newTime;
             while( true )
             {
-                if (type == TimeFindType.prev)
+                if (type == TimeFindType.back)
                     Index--;
                 else
                     Index++;
@@ -1005,7 +1005,7 @@ namespace DriveRecorderViewer
 
                     // In file mode, next stops at the first change and prev continues to the start
                     // of that second. In other modes, the directions are reversed.
-                    if( mode == TimeFindMode.file )
+                    if( mode == TimeFindMode.start )
                     {
                         if (type != TimeFindType.next)
                         {
@@ -1015,7 +1015,7 @@ namespace DriveRecorderViewer
                     }
                     else
                     {
-                        if (type != TimeFindType.prev)
+                        if (type != TimeFindType.back)
                         {
                             continue;
                         }
