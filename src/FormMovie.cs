@@ -170,16 +170,16 @@ namespace DriveRecorderViewer
             // 
             // labelStartTime
             // 
-            this.labelStartTime.Location = new Point(4, 530);
+            this.labelStartTime.Location = new Point(4, 528);
             this.labelStartTime.Name = "labelStartTime";
-            this.labelStartTime.Size = new Size(200, 13);
+            this.labelStartTime.Size = new Size(200, 16);
             this.labelStartTime.TabIndex = 2;
             // 
             // labelEndTime
             // 
-            this.labelEndTime.Location = new Point(444, 530);
+            this.labelEndTime.Location = new Point(444, 528);
             this.labelEndTime.Name = "labelEndTime";
-            this.labelEndTime.Size = new Size(200, 13);
+            this.labelEndTime.Size = new Size(200, 16);
             this.labelEndTime.TabIndex = 3;
             this.labelEndTime.TextAlign = ContentAlignment.TopRight;
             // 
@@ -452,7 +452,10 @@ namespace DriveRecorderViewer
             playExec.PlayClose();
             mmTimer.Stop();
             formGCiew.Init(false);
-            Settings.Default.FormGciewPos = formGCiew.Location;
+            if (formGCiew.IsHandleCreated)
+            {
+                Settings.Default.FormGciewPos = formGCiew.Location;
+            }
             Settings.Default.Save();
         }
 
