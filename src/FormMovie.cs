@@ -462,12 +462,14 @@ namespace DriveRecorderViewer
         #region メニュー
         private void menuItemOpen_Click(object sender, EventArgs e)
         {
-            OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "録画ファイル(*.avi;*.rec)|*.avi;*.rec";
-            dlg.InitialDirectory = comData.OpenCurrentDirectory();
-            if (dlg.ShowDialog(this) == DialogResult.OK)
+            using (OpenFileDialog dlg = new OpenFileDialog())
             {
-                FileOpen(dlg.FileName);
+                dlg.Filter = "録画ファイル(*.avi;*.rec)|*.avi;*.rec";
+                dlg.InitialDirectory = comData.OpenCurrentDirectory();
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    FileOpen(dlg.FileName);
+                }
             }
         }
 
@@ -503,7 +505,8 @@ namespace DriveRecorderViewer
             dlg.startIndex = start;
             dlg.endIndex = end;
             dlg.MaxCount = end - start + 1;
-            dlg.ShowDialog(this);
+            // No owner: the worker may still close the dialog after a cancel has returned.
+            dlg.ShowDialog();
         }
 
         /// <summary>
@@ -520,7 +523,8 @@ namespace DriveRecorderViewer
             dlg.startIndex = start;
             dlg.endIndex = end;
             dlg.MaxIndex = end - start + 1;
-            dlg.ShowDialog(this);
+            // No owner: the worker may still close the dialog after a cancel has returned.
+            dlg.ShowDialog();
         }
 
         /// <summary>
@@ -528,15 +532,17 @@ namespace DriveRecorderViewer
         /// </summary>
         private string SaveFileName(string filter)
         {
-            SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = filter;
-            dlg.InitialDirectory = comData.WriteCurrentDirectory();
-            if (dlg.ShowDialog(this) != DialogResult.OK)
+            using (SaveFileDialog dlg = new SaveFileDialog())
             {
-                return null;
+                dlg.Filter = filter;
+                dlg.InitialDirectory = comData.WriteCurrentDirectory();
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                {
+                    return null;
+                }
+                Settings.Default.LastWritePath = Path.GetDirectoryName(dlg.FileName);
+                return dlg.FileName;
             }
-            Settings.Default.LastWritePath = Path.GetDirectoryName(dlg.FileName);
-            return dlg.FileName;
         }
 
         private void menuItemExit_Click(object sender, EventArgs e)
@@ -549,7 +555,7 @@ namespace DriveRecorderViewer
             if (!comData.ReadSettingGraphComp)
             {
                 FormReadSetProgress dlg = new FormReadSetProgress(comData, FormReadSetProgress.READSETTING_MODE.READSETTING_GRAPH);
-                if (dlg.ShowDialog(this) != DialogResult.OK)
+                if (dlg.ShowDialog() != DialogResult.OK)
                 {
                     return;
                 }
@@ -565,7 +571,7 @@ namespace DriveRecorderViewer
             if (!comData.ReadSettingGMapsComp)
             {
                 FormReadSetProgress dlg = new FormReadSetProgress(comData, FormReadSetProgress.READSETTING_MODE.READSETTING_GMAPS);
-                if (dlg.ShowDialog(this) != DialogResult.OK)
+                if (dlg.ShowDialog() != DialogResult.OK)
                 {
                     return;
                 }

@@ -218,12 +218,14 @@ namespace DriveRecorderViewer.Forms
                 // 0 at the first password byte means the file has no password.
                 if (mPassword != null && mPassword[0] != 0)
                 {
-                    FormPasswordComp dlg = new FormPasswordComp(mPassword);
-                    if (dlg.ShowDialog(this) != DialogResult.OK)
+                    using (FormPasswordComp dlg = new FormPasswordComp(mPassword))
                     {
-                        DialogResult = DialogResult.Cancel;
-                        Close();
-                        return;
+                        if (dlg.ShowDialog(this) != DialogResult.OK)
+                        {
+                            DialogResult = DialogResult.Cancel;
+                            Close();
+                            return;
+                        }
                     }
                 }
                 DialogResult = DialogResult.Retry;
