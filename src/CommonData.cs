@@ -1003,7 +1003,7 @@ namespace DriveRecorderViewer
                     currentTime = newTime;
                     retIndex = Index;
 
-                    // In file mode, next stops at the first change and prev continues to the start
+                    // In start mode, next stops at the first change and back continues to the start
                     // of that second. In other modes, the directions are reversed.
                     if( mode == TimeFindMode.start )
                     {

@@ -64,7 +64,6 @@ namespace DriveRecorderViewer.Forms
         {
             // The worker stops the parse itself; the dialog closes when it has finished.
             mCancel = true;
-            DialogResult = DialogResult.None;
         }
 
         private void backgroundWorkerOpen_DoWork(object sender, DoWorkEventArgs e)
