@@ -160,10 +160,11 @@ namespace DriveRecorderViewer
             // 
             // trackBarPlay
             // 
+            this.trackBarPlay.AutoSize = false;
             this.trackBarPlay.Location = new Point(4, 500);
             this.trackBarPlay.Maximum = 0;
             this.trackBarPlay.Name = "trackBarPlay";
-            this.trackBarPlay.Size = new Size(640, 45);
+            this.trackBarPlay.Size = new Size(640, 26);
             this.trackBarPlay.TabIndex = 1;
             this.trackBarPlay.TickStyle = TickStyle.None;
             this.trackBarPlay.Scroll += new EventHandler(this.trackBarPlay_Scroll);
