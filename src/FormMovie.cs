@@ -358,13 +358,17 @@ namespace DriveRecorderViewer
         }
 
         /// <summary>
-        /// 再生位置をバーに反映する
+        /// 再生位置をバーに反映し、停止中はそのコマを表示する
         /// </summary>
         public void setBer(int index)
         {
             if (trackBarPlay.Minimum <= index && index <= trackBarPlay.Maximum)
             {
                 trackBarPlay.Value = index;
+            }
+            if (!playExec.mVideoThreadSts)
+            {
+                playExec.PlayOneShot(index);
             }
             DateTime time = new DateTime();
             if (comData.PlayCurrentPosTime(ref time) >= 0)
@@ -622,14 +626,12 @@ namespace DriveRecorderViewer
         {
             playExec.PlayStop();
             comData.PlayIndexLoop = comData.PlayIndex + 1;
-            playExec.PlayOneShot(comData.PlayIndex);
         }
 
         private void buttonPrevFrame_Click(object sender, EventArgs e)
         {
             playExec.PlayStop();
             comData.PlayIndexLoop = comData.PlayIndex - 1;
-            playExec.PlayOneShot(comData.PlayIndex);
         }
 
         private void buttonNextSecond_Click(object sender, EventArgs e)
@@ -650,14 +652,12 @@ namespace DriveRecorderViewer
             playExec.PlayStop();
             DateTime time = new DateTime();
             comData.PlayIndexEx = comData.PlayTimeFindIndex(TimeFindMode.start, comData.PlayIndex, type, ref time);
-            playExec.PlayOneShot(comData.PlayIndex);
         }
 
         private void trackBarPlay_Scroll(object sender, EventArgs e)
         {
             playExec.PlayStop();
             comData.PlayIndexTL = trackBarPlay.Value;
-            playExec.PlayOneShot(comData.PlayIndex);
         }
         #endregion
     }

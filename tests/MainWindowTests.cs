@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -73,9 +74,13 @@ namespace DriveRecorderViewer.Tests
         [Fact]
         public void GraphHoldsOnePointPerAccelerationChunkAndSearchFindsSpeed()
         {
+            ui.Ui(() => { foreach (Form owned in form.OwnedForms) owned.Hide(); form.Activate(); });
             Menu(1, 0);
             try
             {
+                // Off the video area, so no repaint draws the frame in place of the search.
+                ui.Ui(() => form.formGCiew.Location = new Point(form.Right, form.Top));
+                Thread.Sleep(300);
                 Assert.True(form.comData.ReadSettingGraphComp);
                 Assert.Equal(form.comData.mRiffChunkG.Count, ClassGraphDataList.Instance.ListGraphData.Count);
 
@@ -83,6 +88,7 @@ namespace DriveRecorderViewer.Tests
                 ui.Ui(() => ui.Find<Button>(form.formGCiew, "buttonSearchForword").PerformClick());
                 // Speed reaches 30 km/h at GPS sample 15, the 8th frame at 5 fps.
                 Assert.Equal(15 / (10 / RecordingWriter.Fps), form.comData.PlayIndex);
+                ui.AssertFrameShown(15 / (10 / RecordingWriter.Fps));
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -79,6 +80,25 @@ namespace DriveRecorderViewer.Tests
                 Thread.Sleep(50);
             }
             throw new TimeoutException("window did not appear");
+        }
+
+        /// <summary>Checks the colour at the centre of the 640x480 video area at (4,17) on screen.</summary>
+        public void AssertFrameShown(int frame)
+        {
+            Color shown = Ui(() =>
+            {
+                Point centre = Form.PointToScreen(new Point(4 + 320, 17 + 240));
+                using (Bitmap pixel = new Bitmap(1, 1))
+                using (Graphics g = Graphics.FromImage(pixel))
+                {
+                    g.CopyFromScreen(centre, Point.Empty, new Size(1, 1));
+                    return pixel.GetPixel(0, 0);
+                }
+            });
+            Color expected = RecordingWriter.FrameColor(frame);
+            Assert.InRange(shown.R, expected.R - 12, expected.R + 12);
+            Assert.InRange(shown.G, expected.G - 12, expected.G + 12);
+            Assert.InRange(shown.B, expected.B - 12, expected.B + 12);
         }
 
         public static bool IsMessageBox(Form f)
