@@ -509,7 +509,8 @@ namespace DriveRecorderViewer
             dlg.mRecordFile = comData.mRecordFile;
             dlg.startIndex = start;
             dlg.endIndex = end;
-            dlg.MaxCount = end - start + 1;
+            // The end frame's video is not written (index < endIndex).
+            dlg.MaxCount = end - start;
             // No owner: the worker may still close the dialog after a cancel has returned.
             dlg.ShowDialog();
         }

@@ -150,8 +150,11 @@ namespace DriveRecorderViewer.Tests
                 if (id == "00dc") video++;
                 if (id == "01wb") sound++;
             }
-            // Every frame from the start of the range up to its end frame, with all their sound.
+            // Every frame from the start of the range up to its end frame, with all their sound,
+            // and the header declares the frames written.
             Assert.Equal(10, video);
+            Assert.Equal((uint)video, BitConverter.ToUInt32(file, 48));
+            Assert.Equal((uint)video, BitConverter.ToUInt32(file, 140));
             Assert.Equal(11 * RecordingWriter.SoundChunksPerFrame, sound);
         }
 
