@@ -268,6 +268,11 @@ namespace DriveRecorderViewer
         /// </summary>
         public IntPtr ReadGlobal()
 		{
+			//メモリの割り当てがされているのかを確認
+			if (this.mHGlobal != IntPtr.Zero)
+			{
+				throw new MemberAccessException("HGLOBAL handle is already in use");
+			}
 			if (!IsSizeWithinStream())
 			{
 				return IntPtr.Zero;
@@ -581,8 +586,9 @@ namespace DriveRecorderViewer
 			CommonData.OpenCancel = false;
 			this.mRiffStream = new FileStream(fileName, 
 						  FileMode.Open, FileAccess.Read);
-			// An empty file is rejected before the header is read.
+			// An empty file is rejected, and its stream closed, before the header is read.
 			if (this.mRiffStream == null || this.mRiffStream.Length == 0) {
+				if (this.mRiffStream != null) this.mRiffStream.Close();
 				return false;
 			}
 
@@ -593,6 +599,7 @@ namespace DriveRecorderViewer
 			this.mFourCC = id;
 
 			if (this.mFourCC != "RIFF") {
+				this.mRiffStream.Close();
 				throw new System.FormatException("It is not a RIFF format file.");
 			}
 

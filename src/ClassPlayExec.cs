@@ -512,8 +512,8 @@ namespace DriveRecorderViewer
 
                     if (mPlaybackFlg)
                     {
-                        // Stopping relies on an exact match with the end index. With videoInc
-                        // above 1, PlayIndex can step past e.
+                        // Stopping relies on an exact match with the end index. The PlayIndex
+                        // setter clamps to the play range, so a videoInc above 1 lands on e.
                         if (comData.PlayIndex == e)
                         {
                             mVideoThreadSts = false;
@@ -674,23 +674,30 @@ namespace DriveRecorderViewer
                         // Polls the header that the driver updates in place; stops early when
                         // playback is stopped, and clears the sound state itself once the video
                         // thread has gone idle so both threads stop together.
-                        while ((wOutHdr.dwFlags & (int)WAVEHDR_FLAG.WHDR_DONE) == 0)
+                        try
                         {
-                            if (mSoundThreadSts == false)
-                                break;
-                            Thread.Sleep(1);
-                            if (mVideoThreadSts == false)
+                            while ((wOutHdr.dwFlags & (int)WAVEHDR_FLAG.WHDR_DONE) == 0)
                             {
-                                mSoundThreadSts = false;
-                                mSoundManEvent.Reset();
-                                break;
+                                if (mSoundThreadSts == false)
+                                    break;
+                                Thread.Sleep(1);
+                                if (mVideoThreadSts == false)
+                                {
+                                    mSoundThreadSts = false;
+                                    mSoundManEvent.Reset();
+                                    break;
+                                }
                             }
                         }
-                        // Reset returns the header to the application before unprepare, so it is
-                        // safe to free the unmanaged buffer afterwards.
-                        waveOutReset(hWaveOut);
-                        waveOutUnprepareHeader(hWaveOut, ref wOutHdr, Marshal.SizeOf(wOutHdr));
-                        Marshal.FreeHGlobal(hData);
+                        finally
+                        {
+                            // Reset returns the header to the application before unprepare, so it
+                            // is safe to free the unmanaged buffer afterwards. This runs also when
+                            // PlayClose aborts the thread while the block plays.
+                            waveOutReset(hWaveOut);
+                            waveOutUnprepareHeader(hWaveOut, ref wOutHdr, Marshal.SizeOf(wOutHdr));
+                            Marshal.FreeHGlobal(hData);
+                        }
                     }
                     tmpBuffer = null;
                     // After each block, the sound position is re-synced to the current video

@@ -19,9 +19,8 @@ namespace DriveRecorderViewer
 		public override bool Equals(Object o)
 		{
 			if (o == null) return false;
-			// This falls back to reference equality, so two distinct instances with the same value
-			// are unequal through object.Equals.
-			return base.Equals(o);
+			// Compared by value, as GetHashCode and the operators are.
+			return (o is FOURCC) && Equals((FOURCC)o);
 		}
 
 		public Boolean Equals(FOURCC rFourCC)

@@ -29,6 +29,9 @@ namespace DriveRecorderViewer {
         // Resource cleanup flag.
         private bool disposed;
 
+        // Guards timerId and callback between the timer thread and the caller's thread.
+        private readonly object syncRoot = new object();
+
         // The constructor.
         public MultimediaTimer() {
             this.InitializeComponent();
@@ -177,7 +180,12 @@ namespace DriveRecorderViewer {
 //==========================================================================
         // Start the timer.
         public void Start() {
-            if (this.DesignMode || this.Enabled) {
+            if (this.DesignMode) {
+                // As the Enabled setter does in the designer: only the on state is recorded.
+                this.timerId = -2;
+                return;
+            }
+            if (this.Enabled) {
                 return;
             }
             if (this.disposed) {
@@ -185,17 +193,21 @@ namespace DriveRecorderViewer {
             }
 
             TickedCallback ticked = this.OnTicked;
-            // The native side holds only a raw function pointer, so the delegate must stay alive
-            // until the timer is killed.
-            this.callback = GCHandle.Alloc(ticked);
-            // Resolution 0 asks for the finest available accuracy; a zero id means the system
-            // refused to create the timer.
-            this.timerId = MultimediaTimer.SetTimeEvent(this.interval, 0, ticked, IntPtr.Zero/* User defined data which passed to the callback. */, this.autoReset ? TimerEventTypes.Periodic : TimerEventTypes.OneShot);
-            if (this.timerId == 0) {
-                // Release the handle on failure, or the delegate would stay rooted with no timer
-                // to free it later.
-                this.callback.Free();
-                throw new InvalidOperationException("The timer initialization is failed.");
+            // A first tick that arrives before timerId is assigned waits on the lock, so it is
+            // not dropped as a tick of another timer.
+            lock (this.syncRoot) {
+                // The native side holds only a raw function pointer, so the delegate must stay
+                // alive until the timer is killed.
+                this.callback = GCHandle.Alloc(ticked);
+                // Resolution 0 asks for the finest available accuracy; a zero id means the system
+                // refused to create the timer.
+                this.timerId = MultimediaTimer.SetTimeEvent(this.interval, 0, ticked, IntPtr.Zero/* User defined data which passed to the callback. */, this.autoReset ? TimerEventTypes.Periodic : TimerEventTypes.OneShot);
+                if (this.timerId == 0) {
+                    // Release the handle on failure, or the delegate would stay rooted with no
+                    // timer to free it later.
+                    this.callback.Free();
+                    throw new InvalidOperationException("The timer initialization is failed.");
+                }
             }
         }
 
@@ -234,32 +246,36 @@ namespace DriveRecorderViewer {
 //==========================================================================
         // Stop the timer and discard the unmanaged timer.
         private void StopInternal() {
-            if (!this.Enabled) {
-                return;
+            lock (this.syncRoot) {
+                if (!this.Enabled) {
+                    return;
+                }
+                // Kill before freeing the handle so no tick can arrive through a released delegate.
+                MultimediaTimer.KillTimeEvent(this.timerId);
+                if (this.callback.IsAllocated) {
+                    this.callback.Free();
+                }
+                this.timerId = 0;
             }
-            // Kill before freeing the handle so no tick can arrive through a released delegate.
-            MultimediaTimer.KillTimeEvent(this.timerId);
-            if (this.callback.IsAllocated) {
-                this.callback.Free();
-            }
-            this.timerId = 0;
         }
 
         // The callback function to regulate by unmanaged timer.
         private void OnTicked(int id, int uiNo, IntPtr user, IntPtr reserved1, IntPtr reserved2) {
-            // Drops ticks from an earlier timer whose id no longer matches, for example after a
-            // restart.
-            if (id != this.timerId) {
-                return;
-            }
+            lock (this.syncRoot) {
+                // Drops ticks from an earlier timer whose id no longer matches, for example after
+                // a restart.
+                if (id != this.timerId) {
+                    return;
+                }
 
-            // If the timer is on single mode, we mark it as stopped state.
-            if (!this.autoReset) {
-                // A one-shot timer fires once, so it is marked stopped before handlers run,
-                // letting them call Start again.
-                this.timerId = 0;
-                if (this.callback.IsAllocated) {
-                    this.callback.Free();
+                // If the timer is on single mode, we mark it as stopped state.
+                if (!this.autoReset) {
+                    // A one-shot timer fires once, so it is marked stopped before handlers run,
+                    // letting them call Start again.
+                    this.timerId = 0;
+                    if (this.callback.IsAllocated) {
+                        this.callback.Free();
+                    }
                 }
             }
 

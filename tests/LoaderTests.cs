@@ -33,6 +33,7 @@ namespace DriveRecorderViewer.Tests
             Assert.Equal(14, Convert.ToInt32(com.mVidToGps[7]));
             Assert.Equal(14, Convert.ToInt32(com.mVidToKa[7]));
             Assert.Equal(RecordingWriter.UtcId, com.mUtcId);
+            Assert.True(com.mRiffChunkVideo[0].FourCC.Equals((object)com.mRiffChunkVideo[1].FourCC));
             Assert.Equal(RecordingWriter.FirstCounter, com.mTrigerS);
             Assert.Equal(RecordingWriter.FirstCounter + UiFixture.Seconds - 1, com.mTrigerE);
 

@@ -90,7 +90,7 @@ namespace DriveRecorderViewer.Forms
             }
             if (!opened)
             {
-                // OpenFile leaves its stream open when it refuses the file.
+                // OpenFile closes the stream of a file it refuses; a read error can leave it open.
                 if (file.RiffStream2 != null)
                 {
                     file.RiffStream2.Close();
