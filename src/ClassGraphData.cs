@@ -346,6 +346,8 @@ namespace DriveRecorderViewer
                 }
                 index++;
             }
+            // Every chunk is in the list: the graph data is ready.
+            this.gEnable = true;
         }
 
         //グラフ用の情報を作成(スレッド起動)

@@ -226,12 +226,10 @@ namespace DriveRecorderViewer
 		private void BackGroundDraw()
 		{
 			Graphics g = null;
-			try {
-				// graphImage is locked while a Graphics is taken from it, because the Paint
-				// handler reads it under the same lock from the UI thread.
-				lock(graphImage) {
-					g = Graphics.FromImage(graphImage);
-				}
+			// graphImage is locked while it is drawn, because the redraw thread and the UI thread
+			// both draw on it and the Paint handler reads it under the same lock.
+			lock(graphImage) try {
+				g = Graphics.FromImage(graphImage);
 				//背景を黒に塗りつぶす
 				g.Clear(Color.Black);
 				
@@ -333,8 +331,11 @@ namespace DriveRecorderViewer
 				g.DrawLine(guidePen,
 				           new Point(GraphRect.X,GraphRect.Bottom),
 				           new Point(GraphRect.Right,GraphRect.Bottom));
+				font.Dispose();
 			} catch {
 				
+			} finally {
+				if(g != null) g.Dispose();
 			}
 		}
 		
@@ -362,7 +363,8 @@ namespace DriveRecorderViewer
 			comData.GetPlayUserPosG(ref nMinG,ref nMaxG);
 			
 			Graphics g = null;
-			try {
+			// Drawn under the same lock as BackGroundDraw and the Paint handler.
+			lock(graphImage) try {
 				//--- START VER1.1.25 追加 ---
 				if(listGraphData == null || listGraphData.Count == 0) {
 					return;
@@ -376,13 +378,12 @@ namespace DriveRecorderViewer
 				PointF featurePoint = new PointF(posX,0);		//指定Ｘ座標
 				
 				int dispCounter = 0;
-				lock(graphImage) {
-					g = Graphics.FromImage(graphImage);
-				}
+				g = Graphics.FromImage(graphImage);
 				if(GraphProtStartPostion==-1) {
 					GraphProtStartPostion = nMinG / infCount;
 				}
 	
+				Pen gold = new Pen(Brushes.Gold);
 				for(int i=GraphProtStartPostion; i<listGraphData.Count; ++i) {
 					// At most PlayRangeG+1 points are plotted from the start position.
 					if(i > GraphProtStartPostion + comData.PlayRangeG)
@@ -393,8 +394,6 @@ namespace DriveRecorderViewer
 					}
 					
 					featurePoint.X = posX;				//表示Ｘ座標更新
-					
-					Pen gold = new Pen(Brushes.Gold);
 					
 					//各座標系座標を生成
 					GrapthData data = listGraphData[i];
@@ -432,6 +431,7 @@ namespace DriveRecorderViewer
 					posX += GraphRect.Width/((float)comData.PlayRangeG/(float)infCount);
 					dispCounter++;
 				}
+				gold.Dispose();
 				if(dispCounter==(comData.PlayIndexG-nMinG) / infCount) { //102270
 					Pen gray  =  new Pen(Brushes.Pink);
 					//102270--- START ---
@@ -441,6 +441,8 @@ namespace DriveRecorderViewer
 				}
 			} catch {
 				
+			} finally {
+				if(g != null) g.Dispose();
 			}
 		}
 		
@@ -958,7 +960,8 @@ namespace DriveRecorderViewer
 						ForGroundDraw();
 						pictureBoxGraph.Invalidate();
 					} catch (Exception ex) {
-						throw ex;
+						// Rethrowing would end the program from this thread; the error goes to the log.
+						System.Diagnostics.Debug.WriteLine(ex.ToString());
 					}
 				}
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
@@ -328,7 +329,8 @@ namespace DriveRecorderViewer
                                 }
 
                                 //緯度経度いずれか違えばログ
-                                mapPoint += string.Format("[{0:0.000000},{1:0.000000}],\n", lat[qq], lon[qq]);
+                                // JavaScript numbers: the decimal point is '.' whatever the locale.
+                                mapPoint += string.Format(CultureInfo.InvariantCulture, "[{0:0.000000},{1:0.000000}],\n", lat[qq], lon[qq]);
 
 
                                 cp = 1;
@@ -340,6 +342,10 @@ namespace DriveRecorderViewer
                             }
                         }
                     }
+                }
+                else
+                {
+                    riffGps.Free();
                 }
             }
             // Strips the trailing comma after the last point before closing the array.
@@ -356,7 +362,7 @@ namespace DriveRecorderViewer
             if (cp != 0)
             {
                 tHead2 = "center: new google.maps.LatLng(";
-                tHead2 += string.Format("{0:0.000000},{1:0.000000}),\n", latMap0, lonMap0);
+                tHead2 += string.Format(CultureInfo.InvariantCulture, "{0:0.000000},{1:0.000000}),\n", latMap0, lonMap0);
             }
             //ARMではポイントが見つからないのを考慮
             if (mapPoint.Equals(""))
@@ -375,7 +381,8 @@ namespace DriveRecorderViewer
             if (System.IO.Directory.Exists(System.IO.Path.GetTempPath()))
             {
                 filePath = System.IO.Path.GetTempPath();
-                DirectoryInfo di = Directory.GetParent(filePath);
+                // The trailing separator is taken off, or GetParent returns the temp folder itself.
+                DirectoryInfo di = Directory.GetParent(filePath.TrimEnd(Path.DirectorySeparatorChar));
                 string windowTemp = "WINDOWS";
                 if (windowTemp.CompareTo(di.Name.ToUpper()) == 0)
                 {
@@ -393,10 +400,12 @@ namespace DriveRecorderViewer
             // Overwrites the page on every build. If writing fails, the browser is not navigated.
             try
             {
-                sw = new StreamWriter(filePath, false);
-                sw.WriteLine(mapPoint);
-                //閉じる
-                sw.Close();
+                using (sw = new StreamWriter(filePath, false))
+                {
+                    sw.WriteLine(mapPoint);
+                    //閉じる
+                    sw.Close();
+                }
             }
             catch
             {
@@ -404,8 +413,13 @@ namespace DriveRecorderViewer
                 return ;
             }
             //ローカルファイル表示
-            webBrowserGoogleMap.ScriptErrorsSuppressed = true;
-            webBrowserGoogleMap.Navigate(filePath);
+            // The WebBrowser is used on the UI thread only. This window may have no handle yet, so
+            // the call is queued through the main window.
+            comData.mMainForm.BeginInvoke(new MethodInvoker(delegate
+            {
+                webBrowserGoogleMap.ScriptErrorsSuppressed = true;
+                webBrowserGoogleMap.Navigate(filePath);
+            }));
         }
         public void Navigate()
         {

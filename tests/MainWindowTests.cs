@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -82,6 +83,7 @@ namespace DriveRecorderViewer.Tests
                 ui.Ui(() => form.formGCiew.Location = new Point(form.Right, form.Top));
                 Thread.Sleep(300);
                 Assert.True(form.comData.ReadSettingGraphComp);
+                Assert.True(ClassGraphDataList.Instance.ClassGraphDataGEnable());
                 Assert.Equal(form.comData.mRiffChunkG.Count, ClassGraphDataList.Instance.ListGraphData.Count);
 
                 ui.Ui(() => { ui.Find<TextBox>(form.formGCiew, "textBox4").Text = "30"; });
@@ -99,7 +101,16 @@ namespace DriveRecorderViewer.Tests
         [Fact]
         public void MapPageHoldsTheRouteOfThePlayRange()
         {
-            Menu(1, 1);
+            // A locale whose decimal mark is a comma must not change the page's numbers.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Menu(1, 1);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
             ui.Ui(() => form.formGoogleMap.Hide());
             string page = File.ReadAllText(FormGoogleMapView.filePath);
 
