@@ -19,8 +19,12 @@ namespace DriveRecorderViewer
         }
 
         public void WriteLine(String message) {
-            // This throws if the parameterless constructor was used, because ownerForm is then
-            // null.
+            // A logger made without a form writes the message without a category.
+            if (ownerForm == null)
+            {
+                ClassDebugLogPrivate.Instance.WriteLine(message);
+                return;
+            }
             ClassDebugLogPrivate.Instance.WriteLine(message, ownerForm.Text);
         }
     }

@@ -167,8 +167,8 @@ namespace DriveRecorderViewer
             dlgGetFrameCount.ListG = this.mRiffChunkG;
 
             FileInfo fi = new FileInfo( this.mFileName );
-            // The extension comparison is case-sensitive, so ".REC" does not set mRecFlag.
-            if (fi.Extension.CompareTo(".rec") == 0)
+            // The extension is compared without case, so ".REC" also sets mRecFlag.
+            if (fi.Extension.ToLower().CompareTo(".rec") == 0)
             {
                 this.mRecFlag = true;
             }
@@ -197,7 +197,7 @@ namespace DriveRecorderViewer
                 this.mFileName = fileName;
 
                 fi = new FileInfo( this.mFileName );
-                if (fi.Extension.CompareTo(".rec") == 0)
+                if (fi.Extension.ToLower().CompareTo(".rec") == 0)
                 {
                     this.mRecFlag = true;
                 }
@@ -969,7 +969,7 @@ namespace DriveRecorderViewer
             uint currentTime = this.UtcBaseCount( BitConverter.ToUInt32( this.mRiffChunkUtc[ Index ].Data, 4 ) );
             this.mRiffChunkUtc[ Index ].Free();
 
-            retIndex = 0;
+            retIndex = index;
             bool findflag = false;
             uint newTime;
             while( true )
@@ -979,7 +979,7 @@ namespace DriveRecorderViewer
                 else
                     Index++;
 
-                // Stops at either bar end. retIndex stays 0 if nothing is visited.
+                // Stops at either bar end. retIndex stays at the starting chunk if nothing is visited.
                 if( Index < Min )
                 {
                     break;
@@ -1095,9 +1095,10 @@ namespace DriveRecorderViewer
 
                 }
 
+                // A run of matches that reaches the first chunk starts at index 0.
                 if (Index < 0)
                 {
-                    return -1;
+                    return NowIndex == 1 ? 0 : -1;
                 }
             }
 

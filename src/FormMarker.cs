@@ -1253,6 +1253,7 @@ namespace DriveRecorderViewer
 			ppe.button1.Location = new Point( ( ppe.Size.Width / 2 - ppe.button2.Size.Width / 2 ), ppe.button1.Location.Y );
 			ppe.StartPosition = FormStartPosition.CenterParent;
 			ppe.ShowDialog();
+			ppe.Dispose();
 		}
 		private void OkValidatingPopUpShow( string msg )
 		{
@@ -1268,6 +1269,7 @@ namespace DriveRecorderViewer
 			ppe.button1.Location = new Point( ( ppe.Size.Width / 2 - ppe.button2.Size.Width / 2 ), ppe.button1.Location.Y );
 			ppe.StartPosition = FormStartPosition.CenterParent;
 			ppe.ShowDialog();
+			ppe.Dispose();
 		}
 		
 		/// <summary>
@@ -1277,6 +1279,10 @@ namespace DriveRecorderViewer
 		{
 			if( 0 <= mCurrentIndex && mCurrentIndex <= listItemSelect.Count-1 )
 			{
+				// The stored values go back too, as buttonCancel_Click does, so OK plays the range
+				// the boxes show.
+				listItemSelect[mCurrentIndex].UserValueTa = listItemSelect[mCurrentIndex].LastOkValueTa;
+				listItemSelect[mCurrentIndex].UserValueTb = listItemSelect[mCurrentIndex].LastOkValueTb;
 				textBoxTa.Text = listItemSelect[mCurrentIndex].LastOkValueTa.ToString();
 				textBoxTb.Text = listItemSelect[mCurrentIndex].LastOkValueTb.ToString();
 

@@ -393,6 +393,7 @@ namespace DriveRecorderViewer
             dlg.button1.Location = new Point(dlg.Size.Width / 2 - dlg.button2.Size.Width / 2, dlg.button1.Location.Y);
             dlg.StartPosition = FormStartPosition.CenterParent;
             dlg.ShowDialog();
+            dlg.Dispose();
             return;
         }
         private void OkValidatingPopUpShow(string msg)
@@ -407,6 +408,7 @@ namespace DriveRecorderViewer
             dlg.button1.Location = new Point(dlg.Size.Width / 2 - dlg.button2.Size.Width / 2, dlg.button1.Location.Y);
             dlg.StartPosition = FormStartPosition.CenterParent;
             dlg.ShowDialog();
+            dlg.Dispose();
             return;
         }
         
@@ -414,6 +416,9 @@ namespace DriveRecorderViewer
         {
             if (0 <= mCurrentIndex && mCurrentIndex <= listItemSelect.Count - 1)
             {
+                // The stored values go back too, so OK and a reselection use what the boxes show.
+                listItemSelect[mCurrentIndex].UserValueTa = listItemSelect[mCurrentIndex].LastOkValueTa;
+                listItemSelect[mCurrentIndex].UserValueTb = listItemSelect[mCurrentIndex].LastOkValueTb;
                 textBoxTa.Text = listItemSelect[mCurrentIndex].LastOkValueTa.ToString("F0");
                 textBoxTb.Text = listItemSelect[mCurrentIndex].LastOkValueTb.ToString("F0");
 

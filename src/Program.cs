@@ -29,7 +29,8 @@ namespace DriveRecorderViewer
             if ( Directory.Exists( Path.GetTempPath() ) )
             {
                 TmpFileName = Path.GetTempPath();
-                DirectoryInfo parentInfo = Directory.GetParent( TmpFileName );
+                // The trailing separator is taken off, or GetParent returns the temp folder itself.
+                DirectoryInfo parentInfo = Directory.GetParent( TmpFileName.TrimEnd( Path.DirectorySeparatorChar ) );
                 string tmpString = "WINDOWS";
                 // If the temp folder sits directly under a folder named WINDOWS, the map page goes
                 // next to the program instead.

@@ -43,6 +43,8 @@ namespace DriveRecorderViewer.Tests
             DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             Assert.Equal(epoch.AddSeconds(RecordingWriter.FirstSeconds), first);
             Assert.Equal(epoch.AddSeconds(RecordingWriter.FirstSeconds + UiFixture.Seconds - 1), last);
+            // The backward time search finds the run of the first second, which starts at chunk 0.
+            Assert.Equal(0, com.PlayTimeFindIndex(first, TimeFindType.back));
             int min = -1, max = -1;
             com.GetPlayUserPos(ref min, ref max);
             Assert.Equal(0, min);

@@ -125,6 +125,9 @@ namespace DriveRecorderViewer.Tests
             try
             {
                 ui.Ui(() => ui.Find<Button>(form.formMarker, "AutoNo2").PerformClick());
+                // An edit that is taken back with Undo does not reach the range.
+                ui.Ui(() => { ui.Find<TextBox>(form.formMarker, "textBoxTa").Text = "5"; form.formMarker.ValidateChildren(); });
+                ui.Ui(() => ui.Find<Button>(form.formMarker, "buttonUndo").PerformClick());
                 ui.Ui(() => ui.Find<Button>(form.formMarker, "buttonOk").PerformClick());
                 int min = 0, max = 0;
                 form.comData.GetPlayUserPos(ref min, ref max);

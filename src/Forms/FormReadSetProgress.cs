@@ -83,6 +83,7 @@ namespace DriveRecorderViewer.Forms
                 if (percentComplete >= 100) break;
                 if (mCancel == true)
                 {
+                    ClassGraphDataList.Instance.ClassGraphDataDecodeCancel();
                     return false;
                 }
                 System.Threading.Thread.Sleep(1);
@@ -92,6 +93,7 @@ namespace DriveRecorderViewer.Forms
         }
         private void Cancel_Click(object sender, EventArgs e)
         {
+            mCancel = true;
             DialogResult = DialogResult.Cancel;
             Close();
         }
@@ -101,12 +103,12 @@ namespace DriveRecorderViewer.Forms
             BackgroundWorker bgWorker = (BackgroundWorker)sender;
             if (readMode == READSETTING_MODE.READSETTING_GMAPS)
             {
-                bgmode_googlemap(sender);
+                e.Result = bgmode_googlemap(sender);
                 return;
             }
             if (readMode == READSETTING_MODE.READSETTING_GRAPH)
             {
-                bgmode_gccrate(sender);
+                e.Result = bgmode_gccrate(sender);
                 return;
             }
         }
@@ -114,7 +116,8 @@ namespace DriveRecorderViewer.Forms
         private void backgroundWorkerGraph_RunWorkerCompleted(
             object sender, RunWorkerCompletedEventArgs e)
         {
-            DialogResult = DialogResult.OK;
+            // Only a read that ran to its end without an error has the data ready.
+            DialogResult = (e.Error == null && (bool)e.Result) ? DialogResult.OK : DialogResult.Cancel;
             Close();
         }
 
