@@ -172,13 +172,15 @@ namespace DriveRecorderViewer
                 {
                     MainIdxHeader la = new MainIdxHeader();
                     RiffChunk videoC = comData.mRiffChunkVideo[index];
+                    // Read before anything is written: a chunk that reads empty is left out, and
+                    // the frame's sound chunks still follow.
+                    chksz = videoC.Read2(ref MemArea);
+                    if (chksz == 0) goto SOUND;
                     binWriter.Write(videoC.FourCC.ToByteArray());
                     la.dwChunkOffset = (uint)(binWriter.BaseStream.Position - offSet);
                     la.ckid = new byte[4];
                     la.ckid = videoC.FourCC.ToByteArray();
                     la.dwFlags = 0x00000010;//=0x0010 INDEX用に必要
-                    chksz = videoC.Read2(ref MemArea);
-                    if (chksz == 0) continue;
                     binWriter.Write(chksz);
                     la.dwChunkLength = chksz;
                     binWriter.Write(MemArea, 0, (int)chksz);
@@ -190,18 +192,20 @@ namespace DriveRecorderViewer
                     //idxに追記
                     mIdxH.Add(la);
                 }
+            SOUND:
                 // Sound chunk
                 for (int sIndex = ff; sIndex < ff + movilen; sIndex++)
                 {
                     MainIdxHeader lu = new MainIdxHeader();
                     RiffChunk soundC = comData.mRiffChunkSound[sIndex];
+                    // As for video: an empty chunk is left out whole.
+                    chksz = soundC.Read2(ref MemArea);
+                    if (chksz == 0) continue;
                     binWriter.Write(soundC.FourCC.ToByteArray());
                     lu.dwChunkOffset = (uint)(binWriter.BaseStream.Position - offSet);
                     lu.ckid = new byte[4];
                     lu.ckid = soundC.FourCC.ToByteArray();
                     lu.dwFlags = 0x00000000;
-                    chksz = soundC.Read2(ref MemArea);
-                    if (chksz == 0) continue;
                     binWriter.Write(chksz);
                     lu.dwChunkLength = chksz;
                     binWriter.Write(MemArea, 0, (int)chksz);
@@ -298,30 +302,38 @@ namespace DriveRecorderViewer
             }
             catch (Exception xx)
             {
+                if (binWriter != null) binWriter.Close();
                 MessageBox.Show(xx.Message);
                 goto ErrFin;
             }
             if (binWriter == null) goto ErrFin;
             if (binReader == null) goto ErrFin;
             bgWorker.ReportProgress(Convert.ToInt32(10));
-            byte[] h1 = binReader.ReadBytes(320);
-            binWriter.Write(h1);
-            mIdxH = new List<MainIdxHeader>();
-            Application.DoEvents();
-            if ((ret = MakeMovi(binWriter, sender, ref MemArea)) == true)
+            // The writer is closed also when writing throws; RunWorkerCompleted reports the error.
+            try
             {
+                byte[] h1 = binReader.ReadBytes(320);
+                binWriter.Write(h1);
+                mIdxH = new List<MainIdxHeader>();
                 Application.DoEvents();
-                if ((ret = MakeHdrl(binWriter)) == true)
+                if ((ret = MakeMovi(binWriter, sender, ref MemArea)) == true)
                 {
                     Application.DoEvents();
-                    if ((ret = MakeIdx(binWriter, sender)) == true)
+                    if ((ret = MakeHdrl(binWriter)) == true)
                     {
                         Application.DoEvents();
-                        ret = MakeRiff(binWriter);
+                        if ((ret = MakeIdx(binWriter, sender)) == true)
+                        {
+                            Application.DoEvents();
+                            ret = MakeRiff(binWriter);
+                        }
                     }
                 }
             }
-            binWriter.Close();
+            finally
+            {
+                binWriter.Close();
+            }
             mIdxH.Clear();
             e.Cancel = false;
             if (ret == false)
@@ -352,10 +364,14 @@ namespace DriveRecorderViewer
         private void backgroundWorker_RunWorkerCompleted(
             object sender, RunWorkerCompletedEventArgs e)
         {
-            // Delete the partial file when the user cancelled.
-            if (mCancrl == true)
+            // Delete the partial file when the user cancelled or the save failed.
+            if (mCancrl == true || e.Error != null)
             {
                 File.Delete(msaveFilename);
+            }
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
             }
             // Wait 500 milliseconds.
             System.Threading.Thread.Sleep(500);

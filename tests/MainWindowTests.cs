@@ -173,6 +173,33 @@ namespace DriveRecorderViewer.Tests
         }
 
         [Fact]
+        public void AviSaveLeavesOutChunksThatReadEmptyAndKeepsTheFramesSound()
+        {
+            string source = Path.Combine(ui.Folder, "empty-chunks.avi");
+            RecordingWriter.Write(source, 5, null, 14);
+            ui.Open(source);
+            string path = Path.Combine(ui.Folder, "empty-chunks-range.avi");
+            ui.Ui(() => form.comData.SetPlayUserPos(10, 20));
+            ui.Ui(() => form.AviSave(path));
+
+            // Walked chunk by chunk, the movi list holds only whole chunks and ends at idx1.
+            byte[] file = File.ReadAllBytes(path);
+            int end = 328 + (int)BitConverter.ToUInt32(file, 324);
+            int video = 0, sound = 0, position = 332;
+            while (position < end)
+            {
+                string id = Encoding.ASCII.GetString(file, position, 4);
+                Assert.True(id == "00dc" || id == "01wb", id + " at " + position);
+                if (id == "00dc") video++; else sound++;
+                uint size = BitConverter.ToUInt32(file, position + 4);
+                position += 8 + (int)size + (int)(size & 1);
+            }
+            Assert.Equal(end, position);
+            Assert.Equal(9, video);
+            Assert.Equal(11 * RecordingWriter.SoundChunksPerFrame - 1, sound);
+        }
+
+        [Fact]
         public void NameSaveWritesRecordingThatOpensWithTheRange()
         {
             string path = Path.Combine(ui.Folder, "range-copy.avi");

@@ -31,7 +31,8 @@ namespace DriveRecorderViewer.Tests
             return sample * 2.0;
         }
 
-        public static void Write(string path, int seconds, string password)
+        /// <summary>With emptyFrame set, that frame's video chunk and the next frame's first sound chunk are empty.</summary>
+        public static void Write(string path, int seconds, string password, int emptyFrame = -1)
         {
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
@@ -86,13 +87,13 @@ namespace DriveRecorderViewer.Tests
                         Tag(w, "04ka"); w.Write(10u);
                         w.Write(new byte[] { 0, 128, 128, 118, 128, 128, 118, 10, 20, 30 });
                     }
-                    byte[] jpeg = Jpeg(FrameColor(f));
+                    byte[] jpeg = f == emptyFrame ? new byte[0] : Jpeg(FrameColor(f));
                     Tag(w, "00dc"); w.Write((uint)jpeg.Length); w.Write(jpeg);
                     for (int s = 0; s < SoundChunksPerFrame; s++)
                     {
                         Align(w);
-                        Tag(w, "01wb"); w.Write((uint)SoundChunkSize);
-                        byte[] sound = new byte[SoundChunkSize];
+                        byte[] sound = new byte[emptyFrame >= 0 && f == emptyFrame + 1 && s == 0 ? 0 : SoundChunkSize];
+                        Tag(w, "01wb"); w.Write((uint)sound.Length);
                         for (int i = 0; i < sound.Length; i++) sound[i] = (byte)(f * SoundChunksPerFrame + s);
                         w.Write(sound);
                     }
