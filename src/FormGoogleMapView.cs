@@ -418,7 +418,7 @@ namespace DriveRecorderViewer
             comData.mMainForm.BeginInvoke(new MethodInvoker(delegate
             {
                 webBrowserGoogleMap.ScriptErrorsSuppressed = true;
-                webBrowserGoogleMap.Navigate(filePath);
+                Navigate();
             }));
         }
         public void Navigate()
