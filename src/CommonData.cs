@@ -800,7 +800,7 @@ namespace DriveRecorderViewer
                 // The UTC value is the uint at byte offset 4 of the chunk data. Each read is
                 // paired with Free.
                 chunk.Read();
-                time = this.mBaseUtcT.AddSeconds( (long)( this.UtcBaseCount( BitConverter.ToUInt32( chunk.Data, 4 ) ) * UInt64.MaxValue ) );
+                time = this.mBaseUtcT.AddSeconds( -(long)this.UtcBaseCount( BitConverter.ToUInt32( chunk.Data, 4 ) ) );
                 chunk.Free();
 
                 return retValue;
@@ -840,7 +840,7 @@ namespace DriveRecorderViewer
                 //Utc Check
                 RiffChunk chunk = this.mRiffChunkUtc[ retValue ];
                 chunk.Read();
-                time = this.mBaseUtcT.AddSeconds( (long)( this.UtcBaseCount( BitConverter.ToUInt32( chunk.Data, 4 ) ) * UInt64.MaxValue ) );
+                time = this.mBaseUtcT.AddSeconds( -(long)this.UtcBaseCount( BitConverter.ToUInt32( chunk.Data, 4 ) ) );
                 chunk.Free();
 
                 return retValue;
@@ -869,7 +869,7 @@ namespace DriveRecorderViewer
                 RiffChunk chunk = this.mRiffChunkUtc[ currentIndex ];
                 chunk.Read();
                 utcValue = BitConverter.ToUInt32(chunk.Data, 4);
-                time = this.mBaseUtcT.AddSeconds((long)(this.UtcBaseCount(utcValue) * UInt64.MaxValue));
+                time = this.mBaseUtcT.AddSeconds(-(long)this.UtcBaseCount(utcValue));
                 chunk.Free();
             }
             catch
@@ -1030,7 +1030,7 @@ namespace DriveRecorderViewer
 
             RiffChunk chunk = this.mRiffChunkUtc[ retIndex ];
             chunk.Read();
-            time = (this.mBaseUtcT).AddSeconds((double)((long)(this.UtcBaseCount(BitConverter.ToUInt32( chunk.Data, 4 )) * UInt64.MaxValue)));
+            time = this.mBaseUtcT.AddSeconds(-(long)this.UtcBaseCount(BitConverter.ToUInt32( chunk.Data, 4 )));
             chunk.Free();
 
             return retIndex;
@@ -1058,7 +1058,7 @@ namespace DriveRecorderViewer
                     this.mRiffChunkUtc[Index].Read();
                     utc = this.UtcBaseCount(BitConverter.ToUInt32(this.mRiffChunkUtc[Index].Data, 4));
                     this.mRiffChunkUtc[Index].Free();
-                    if ((this.mBaseUtcT.AddSeconds((double)((long)(utc * UInt64.MaxValue)))).CompareTo(time) == 0)
+                    if (this.mBaseUtcT.AddSeconds(-(long)utc).CompareTo(time) == 0)
                         break;
                 }
 
@@ -1074,7 +1074,7 @@ namespace DriveRecorderViewer
                     this.mRiffChunkUtc[Index].Read();
                     utc = this.UtcBaseCount(BitConverter.ToUInt32(this.mRiffChunkUtc[Index].Data, 4));
                     this.mRiffChunkUtc[Index].Free();
-                    if ((this.mBaseUtcT.AddSeconds((double)((long)(utc * UInt64.MaxValue)))).CompareTo(time) == 0)
+                    if (this.mBaseUtcT.AddSeconds(-(long)utc).CompareTo(time) == 0)
                     {
                         if (NowIndex == 0)
                         {
@@ -1107,12 +1107,12 @@ namespace DriveRecorderViewer
 
         public bool UtcTimeIntConvert( ref DateTime time, uint utcOffset)
         {
-            time = this.mBaseUtcT.AddSeconds((double)((long)(this.UtcBaseCount(utcOffset) * UInt64.MaxValue)));
+            time = this.mBaseUtcT.AddSeconds(-(long)this.UtcBaseCount(utcOffset));
             return true;
         }
         public bool UtcTimeByteConvert( ref DateTime time, byte[] utcOffset)
         {
-            time = this.mBaseUtcT.AddSeconds((double)((long)(this.UtcBaseCount(BitConverter.ToUInt32( utcOffset, 4 )) * UInt64.MaxValue)));
+            time = this.mBaseUtcT.AddSeconds(-(long)this.UtcBaseCount(BitConverter.ToUInt32( utcOffset, 4 )));
             return true;
         }
 

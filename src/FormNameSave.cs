@@ -221,7 +221,7 @@ namespace DriveRecorderViewer
                             RiffChunk Chunk = comData.mRiffChunkUtc[vVideo];
                             Chunk.Read();
                             target = BitConverter.ToUInt32(Chunk.Data, 4);
-                            DateTime workUtc = comData.mBaseUtcT.AddSeconds((long)(comData.UtcBaseCount(target) * ulong.MaxValue));
+                            DateTime workUtc = comData.mBaseUtcT.AddSeconds(-(long)comData.UtcBaseCount(target));
                             Chunk.Free();
                             DateTime baseTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                             target = (UInt32)(workUtc - baseTime).TotalSeconds;
