@@ -559,8 +559,7 @@ namespace DriveRecorderViewer
                 mMainForm.setBerRange( mPlayMinUserPos, mPlayMaxUserPos );
             }
 
-            FormMovie tmpForm = mMainForm;
-            tmpForm.FormGoogleHide();
+            mMainForm.FormGoogleHide();
         }
 
         public void GetPlayUserPos( ref int Min, ref int Max )

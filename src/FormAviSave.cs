@@ -237,7 +237,7 @@ namespace DriveRecorderViewer
             binWriter.Write(Convert.ToByte('S'));
             binWriter.Write(Convert.ToByte('T'));
             binWriter.Write((UInt32)movieBoxLength);
-            bgWorker.ReportProgress(Convert.ToInt32(80));
+            bgWorker.ReportProgress(80);
             return true;
         BREAK:
             return false;
@@ -278,7 +278,7 @@ namespace DriveRecorderViewer
             binWriter.Write(Convert.ToByte('x'));
             binWriter.Write(Convert.ToByte('1'));
             binWriter.Write((UInt32)idxlen);
-            bgWorker.ReportProgress(Convert.ToInt32(90));
+            bgWorker.ReportProgress(90);
             return true;
         BREAK:
             return false;
@@ -292,7 +292,7 @@ namespace DriveRecorderViewer
             BinaryWriter binWriter = null;
             BinaryReader binReader = null;
             bool ret = true;
-            bgWorker.ReportProgress(Convert.ToInt32(0));
+            bgWorker.ReportProgress(0);
             string save = msaveFilename;
             try
             {
@@ -308,7 +308,7 @@ namespace DriveRecorderViewer
             }
             if (binWriter == null) goto ErrFin;
             if (binReader == null) goto ErrFin;
-            bgWorker.ReportProgress(Convert.ToInt32(10));
+            bgWorker.ReportProgress(10);
             // The writer is closed also when writing throws; RunWorkerCompleted reports the error.
             try
             {
@@ -338,7 +338,7 @@ namespace DriveRecorderViewer
             e.Cancel = false;
             if (ret == false)
                 File.Delete(save);
-            bgWorker.ReportProgress(Convert.ToInt32(100));
+            bgWorker.ReportProgress(100);
             System.Threading.Thread.Sleep(500);
             return;
         ErrFin:

@@ -349,7 +349,7 @@ namespace DriveRecorderViewer
             binWriter.Write(Convert.ToByte('T'));
             binWriter.Write((UInt32)fs);
 
-            worker.ReportProgress(Convert.ToInt32(90));
+            worker.ReportProgress(90);
             System.Threading.Thread.Sleep(500);
             return true;
         }
@@ -418,7 +418,7 @@ namespace DriveRecorderViewer
             binWriter.BaseStream.Position = 464;
             binWriter.Write(comData.mUtcId);
             binWriter.BaseStream.Seek(0, SeekOrigin.End);
-            worker.ReportProgress(Convert.ToInt32(10));
+            worker.ReportProgress(10);
             // movi starts at 480. After the 12 LIST/movi bytes, position 492 rounds up to 512 for
             // the first frame.
             mResult &= MakeMovi(binWriter, sender, binWriter.BaseStream.Position, ref MemArea);
@@ -464,7 +464,7 @@ namespace DriveRecorderViewer
             binWriter.Close();
 
             // 100 is reported before a cancelled file is deleted.
-            worker.ReportProgress(Convert.ToInt32(100));
+            worker.ReportProgress(100);
             System.Threading.Thread.Sleep(500);
             if (mResult == false)
                 System.IO.File.Delete(msaveFilename);
