@@ -595,7 +595,7 @@ namespace DriveRecorderViewer
             try
             {
                 // The device is opened with no callback. Completion is found by polling dwFlags.
-                if (waveOutOpen(out hWaveOut, WAVE_MAPPER, ref wfx, 0x00, 0, 0) != MMRESULT.MMSYSERR_NOERROR) return;
+                if (waveOutOpen(out hWaveOut, WAVE_MAPPER, ref wfx, 0x00, 0, CALLBACK_NULL) != MMRESULT.MMSYSERR_NOERROR) return;
 
                 WAVEHDR wOutHdr = new WAVEHDR();
                 wOutHdr.dwFlags = 0;   // プロパティフラグ(WHDR_xxxのOR組み合わせ。それぞれの値については省略)

@@ -116,7 +116,7 @@ namespace DriveRecorderViewer
             binWriter.Write(hd2);
             //10--
             binWriter.BaseStream.Position = (long)(AVI_OFFSET.HDRL_OFFSET + 0x20);
-            binWriter.Write(0x00010010);    //dwFlags(AVIF_HASINDEX | AVIF_WASCAPTUREFILE)
+            binWriter.Write((int)(MainAVIHeaderFlags.AVIF_HASINDEX | MainAVIHeaderFlags.AVIF_WASCAPTUREFILE));    //dwFlags
             binWriter.BaseStream.Position = (long)(AVI_OFFSET.HDRL_OFFSET + 0x24);
             binWriter.Write((UInt32)MaxCount);	// dwTotalFrames
 
@@ -141,7 +141,7 @@ namespace DriveRecorderViewer
             int movipos;		// 書き出し済みサイズ
             int ff;
             int movilen;
-            uint id = 320;
+            uint id = (uint)AVI_OFFSET.MOVI_OFFSET;
             uint i_ptr = id + 0x08;
             long offSet = 0;
             binWriter.BaseStream.Position = i_ptr;
@@ -312,7 +312,7 @@ namespace DriveRecorderViewer
             // The writer is closed also when writing throws; RunWorkerCompleted reports the error.
             try
             {
-                byte[] h1 = binReader.ReadBytes(320);
+                byte[] h1 = binReader.ReadBytes((int)AVI_OFFSET.MOVI_OFFSET);
                 binWriter.Write(h1);
                 mIdxH = new List<MainIdxHeader>();
                 Application.DoEvents();

@@ -23,7 +23,7 @@ namespace DriveRecorderViewer
 		/// </summary>
         public uint ByteToFourCC(byte[] fourCC)
 		{
-			if (fourCC.Length < 4) {
+			if (fourCC.Length < FOURCC_LEN) {
 				throw new RiffException();
 			}
             return ((uint)fourCC[0] << 24) | ((uint)fourCC[1] << 16) |
@@ -35,7 +35,7 @@ namespace DriveRecorderViewer
 		/// </summary>
         public void FourCCToByte(byte[] dst, uint fourCC)
 		{
-            if (dst.Length < 4) {
+            if (dst.Length < FOURCC_LEN) {
                 throw new RiffException();
             }
 			dst[0] = (byte)((fourCC & 0xff000000) >> 24);
@@ -120,8 +120,8 @@ namespace DriveRecorderViewer
 			mOffset = mRiffStream.Position;
 			
 			//FourCC読み込み
-			byte[] FourCC = new byte[4];
-			mRiffStream.Read(FourCC, 0, 4);
+			byte[] FourCC = new byte[FOURCC_LEN];
+			mRiffStream.Read(FourCC, 0, FOURCC_LEN);
 			FOURCC fourCC = FourCC;
 			mFourCC = fourCC;
 
@@ -389,8 +389,8 @@ namespace DriveRecorderViewer
 			mRiffStream.Seek(-12, SeekOrigin.Current);
 			FOURCC fourCC;
 			// hdrl_LIST
-			byte[] id = new byte[4];				//FourCCのバッファ
-			mRiffStream.Read(id, 0, 4);
+			byte[] id = new byte[FOURCC_LEN];				//FourCCのバッファ
+			mRiffStream.Read(id, 0, FOURCC_LEN);
 			fourCC = id;
 			mFourCC = fourCC;
             byte[] size = new byte[4];              //サイズのバッファ
@@ -398,7 +398,7 @@ namespace DriveRecorderViewer
 			UInt32 sizenum = BitConverter.ToUInt32(size, 0);
 			mSize = sizenum;
 
-			mRiffStream.Read(id, 0, 4);				//リストタイプ読み込み
+			mRiffStream.Read(id, 0, FOURCC_LEN);				//リストタイプ読み込み
 			FOURCC listType = id;
 
 			do {
@@ -406,13 +406,13 @@ namespace DriveRecorderViewer
 					return true;
 				}
 				// FOURCC & size
-				mRiffStream.Read(id, 0, 4);				//FourCC読み込み
+				mRiffStream.Read(id, 0, FOURCC_LEN);				//FourCC読み込み
 				fourCC = id;
 				mRiffStream.Read(size, 0, 4);			//サイズ読み込み
 				sizenum = BitConverter.ToUInt32(size, 0);
 				// LIST
 				if (fourCC == "LIST") {
-					mRiffStream.Read(id, 0, 4);			//リストタイプ読み込み
+					mRiffStream.Read(id, 0, FOURCC_LEN);			//リストタイプ読み込み
 					listType = id;
 					if (listType == "INFO") {
 						RiffList riffList = new RiffList(mRiffStream, fourCC, listType);
@@ -447,8 +447,8 @@ namespace DriveRecorderViewer
 			mRiffStream.Seek(-12, SeekOrigin.Current);
 			FOURCC fourCC;
 			// hdrl_LIST
-			byte[] id = new byte[4];				//FourCCのバッファ
-			mRiffStream.Read(id, 0, 4);
+			byte[] id = new byte[FOURCC_LEN];				//FourCCのバッファ
+			mRiffStream.Read(id, 0, FOURCC_LEN);
 			fourCC = id;
 			mFourCC = fourCC;
 			byte[] size = new byte[4];				//サイズのバッファ
@@ -456,7 +456,7 @@ namespace DriveRecorderViewer
 			UInt32 sizenum = BitConverter.ToUInt32(size, 0);
 			mSize = sizenum;
 
-			mRiffStream.Read(id, 0, 4);				//リストタイプ読み込み
+			mRiffStream.Read(id, 0, FOURCC_LEN);				//リストタイプ読み込み
 			FOURCC listType = id;
 
 			do {
@@ -464,7 +464,7 @@ namespace DriveRecorderViewer
 					return true;
 				}
 				// FOURCC & size
-				mRiffStream.Read(id, 0, 4);				//FourCC読み込み
+				mRiffStream.Read(id, 0, FOURCC_LEN);				//FourCC読み込み
 				fourCC = id;
 				// movi以降の場合
 				if (olm) {
@@ -492,7 +492,7 @@ namespace DriveRecorderViewer
 							if (mRiffStream.Position >= mRiffStream.Length) {
 								return false;
 							}
-							mRiffStream.Read(id, 0, 4);			//FourCC読み込み
+							mRiffStream.Read(id, 0, FOURCC_LEN);			//FourCC読み込み
 							fourCC = id;
 						}
 						else {
@@ -507,7 +507,7 @@ namespace DriveRecorderViewer
 							if (mRiffStream.Position >= mRiffStream.Length) {
 								return false;
 							}
-							mRiffStream.Read(id, 0, 4);			//FourCC読み込み
+							mRiffStream.Read(id, 0, FOURCC_LEN);			//FourCC読み込み
 							fourCC = id;
 						}
 					}
@@ -516,7 +516,7 @@ namespace DriveRecorderViewer
 				sizenum = BitConverter.ToUInt32(size, 0);
 				// LIST
 				if (fourCC == "LIST") {
-					mRiffStream.Read(id, 0, 4);			//リストタイプ読み込み
+					mRiffStream.Read(id, 0, FOURCC_LEN);			//リストタイプ読み込み
 					listType = id;
 					// moviの場合
 					if (listType.ToString() == "movi") {
@@ -594,8 +594,8 @@ namespace DriveRecorderViewer
 
 			this.mFileName = fileName;
 
-			byte[] id = new byte[4];				//FourCCのバッファ
-			this.mRiffStream.Read(id, 0, 4);
+			byte[] id = new byte[FOURCC_LEN];				//FourCCのバッファ
+			this.mRiffStream.Read(id, 0, FOURCC_LEN);
 			this.mFourCC = id;
 
 			if (this.mFourCC != "RIFF") {
@@ -607,7 +607,7 @@ namespace DriveRecorderViewer
 			this.mRiffStream.Read(size, 0, 4);		//ファイルからバイトデータ読み込み
 			this.mSize = BitConverter.ToUInt32(size, 0);
 
-			this.mRiffStream.Read(id, 0, 4);		//ファイルタイプ読み込み
+			this.mRiffStream.Read(id, 0, FOURCC_LEN);		//ファイルタイプ読み込み
 			this.mRiffFileType = id;
 
 			// The file header is 12 bytes: RIFF, size and form type. The parse thread starts after
