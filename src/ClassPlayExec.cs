@@ -639,7 +639,7 @@ namespace DriveRecorderViewer
                         if (mSoundIndex >= riffListSound.Count)
                             break;
 
-                        UInt32 size = riffListSound[mSoundIndex].Read2(ref mBuffer);
+                        UInt32 size = riffListSound[mSoundIndex].ReadInto(ref mBuffer);
                         // Chunks that read as empty are skipped.
                         if (size == 0)
                         {

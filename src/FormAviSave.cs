@@ -174,7 +174,7 @@ namespace DriveRecorderViewer
                     RiffChunk videoC = comData.mRiffChunkVideo[index];
                     // Read before anything is written: a chunk that reads empty is left out, and
                     // the frame's sound chunks still follow.
-                    chksz = videoC.Read2(ref MemArea);
+                    chksz = videoC.ReadInto(ref MemArea);
                     if (chksz == 0) goto SOUND;
                     binWriter.Write(videoC.FourCC.ToByteArray());
                     la.dwChunkOffset = (uint)(binWriter.BaseStream.Position - offSet);
@@ -199,7 +199,7 @@ namespace DriveRecorderViewer
                     MainIdxHeader lu = new MainIdxHeader();
                     RiffChunk soundC = comData.mRiffChunkSound[sIndex];
                     // As for video: an empty chunk is left out whole.
-                    chksz = soundC.Read2(ref MemArea);
+                    chksz = soundC.ReadInto(ref MemArea);
                     if (chksz == 0) continue;
                     binWriter.Write(soundC.FourCC.ToByteArray());
                     lu.dwChunkOffset = (uint)(binWriter.BaseStream.Position - offSet);

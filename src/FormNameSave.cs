@@ -201,7 +201,7 @@ namespace DriveRecorderViewer
                 binWriter.Write((UInt32)0);
                 RiffChunk riffChunkUtc = comData.mRiffChunkUtc[vVideo];
                 binWriter.Write(riffChunkUtc.FourCC.ToByteArray());
-                size = riffChunkUtc.Read2(ref MemArea);
+                size = riffChunkUtc.ReadInto(ref MemArea);
                 // When the UTC chunk reads empty, only its tag is written for this frame. No GPS,
                 // acceleration, video or sound follows, and the running offsets do not move.
                 if (size != 0)
@@ -255,7 +255,7 @@ namespace DriveRecorderViewer
                         RiffChunk riffChunkGps = comData.mRiffChunkGps[gps];
                         byte[] bbGps = riffChunkGps.FourCC.ToByteArray();
                         binWriter.Write(bbGps);
-                        size = riffChunkGps.Read2(ref MemArea);
+                        size = riffChunkGps.ReadInto(ref MemArea);
                         if (size != 0)
                         {
                             binWriter.Write(size);
@@ -276,7 +276,7 @@ namespace DriveRecorderViewer
                         RiffChunk riffChunkG = comData.mRiffChunkG[ka];
                         byte[] bbka = riffChunkG.FourCC.ToByteArray();
                         binWriter.Write(bbka);
-                        size = riffChunkG.Read2(ref MemArea);
+                        size = riffChunkG.ReadInto(ref MemArea);
                         if (size != 0)
                         {
                             binWriter.Write(size);
@@ -288,7 +288,7 @@ namespace DriveRecorderViewer
                     RiffChunk riffChunkVideo = comData.mRiffChunkVideo[vVideo];
                     byte[] bbVideo = riffChunkVideo.FourCC.ToByteArray();
                     binWriter.Write(bbVideo);
-                    size = riffChunkVideo.Read2(ref MemArea);
+                    size = riffChunkVideo.ReadInto(ref MemArea);
                     if (size != 0)
                     {
                         binWriter.Write(size);
@@ -313,7 +313,7 @@ namespace DriveRecorderViewer
                             RiffChunk riffChunkSound = comData.mRiffChunkSound[sound];
                             byte[] bbSound = riffChunkSound.FourCC.ToByteArray();
                             binWriter.Write(bbSound);
-                            size = riffChunkSound.Read2(ref MemArea);
+                            size = riffChunkSound.ReadInto(ref MemArea);
                             if (size != 0)
                             {
                                 binWriter.Write(size);
@@ -360,7 +360,7 @@ namespace DriveRecorderViewer
         /// </summary>
         void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            // 320*60*4*4 = 307,200 bytes, passed by ref to every Read2 call.
+            // 320*60*4*4 = 307,200 bytes, passed by ref to every ReadInto call.
             byte[] MemArea = new byte[320 * 60 * 4 * 4];
             bool mResult = true;
             BackgroundWorker worker = (BackgroundWorker)sender;

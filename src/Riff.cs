@@ -67,7 +67,7 @@ namespace DriveRecorderViewer
 			}
 		}
 
-		public Stream RiffStream2 {
+		public Stream RiffStreamNoSeek {
 			get { return mRiffStream; }
 		}
 
@@ -202,7 +202,7 @@ namespace DriveRecorderViewer
 		/// <summary>
 		/// データ読み込み
 		/// </summary>
-        public UInt32 Read2(ref byte[] mem)
+        public UInt32 ReadInto(ref byte[] mem)
 		{
 			uint read = 0;
             //メモリの割り当てがされているのかを確認

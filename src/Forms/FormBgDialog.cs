@@ -91,9 +91,9 @@ namespace DriveRecorderViewer.Forms
             if (!opened)
             {
                 // OpenFile closes the stream of a file it refuses; a read error can leave it open.
-                if (file.RiffStream2 != null)
+                if (file.RiffStreamNoSeek != null)
                 {
-                    file.RiffStream2.Close();
+                    file.RiffStreamNoSeek.Close();
                 }
                 return;
             }
@@ -124,7 +124,7 @@ namespace DriveRecorderViewer.Forms
                     file.DecordCancel();
                     return;
                 }
-                bgWorker.ReportProgress((int)(file.RiffStream2.Position * 100 / file.RiffStream2.Length));
+                bgWorker.ReportProgress((int)(file.RiffStreamNoSeek.Position * 100 / file.RiffStreamNoSeek.Length));
                 System.Threading.Thread.Sleep(50);
             }
             bgWorker.ReportProgress(100);
