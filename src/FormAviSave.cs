@@ -283,7 +283,7 @@ namespace DriveRecorderViewer
         BREAK:
             return false;
         }
-        private void backgroundWorker1_DoWork(
+        private void backgroundWorker_DoWork(
             object sender, DoWorkEventArgs e)
         {
             const int bufs = 307200;
@@ -402,7 +402,7 @@ namespace DriveRecorderViewer
             Tobyte[index + 1] = Convert.ToByte(tmp & 0xff);
         }
 
-        private void Cancel_Click2(object sender, FormClosedEventArgs e)
+        private void FormAviSave_FormClosed(object sender, FormClosedEventArgs e)
         {
             mCancrl = true;
         }
@@ -456,7 +456,7 @@ namespace DriveRecorderViewer
             // backgroundWorker
             // 
             this.backgroundWorker.WorkerReportsProgress = true;
-            this.backgroundWorker.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
+            this.backgroundWorker.DoWork += new DoWorkEventHandler(this.backgroundWorker_DoWork);
             this.backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker_RunWorkerCompleted);
             this.backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(this.backgroundWorker_ProgressChanged);
             // 
@@ -478,7 +478,7 @@ namespace DriveRecorderViewer
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "FormAviSave";
             this.Load += new EventHandler(this.FormAviSave_Load);
-            this.FormClosed += new FormClosedEventHandler(this.Cancel_Click2);
+            this.FormClosed += new FormClosedEventHandler(this.FormAviSave_FormClosed);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -100,7 +100,7 @@ namespace DriveRecorderViewer
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "FormNameSave";
             this.Load += new System.EventHandler(this.FormNameSave_Load);
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Cancel_Click2);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.FormNameSave_FormClosed);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -509,7 +509,7 @@ namespace DriveRecorderViewer
         /// <summary>
         /// Closing the window mid-save stops the worker at the next frame check.
         /// </summary>
-        private void Cancel_Click2(object sender, FormClosedEventArgs e)
+        private void FormNameSave_FormClosed(object sender, FormClosedEventArgs e)
         {
             mCancrl = true;
         }
